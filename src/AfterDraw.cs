@@ -31,6 +31,19 @@ public class Point3Dm
       pointType = LinearOffsetPointType.LINEAR_TYPE;  
    }
 
+   public unsafe Point3Dm(Point3Dd* point, uint color) : this()
+   {
+      setPoint3Dd(point);
+      this.color = color;
+   }
+
+   public unsafe void setPoint3Dd(Point3Dd* point)
+   {
+      x = point->x;
+      y = point->y;
+      z = point->z;
+   }
+
    public Point3Dm clone()
    {
       Point3Dm tempPoint = new Point3Dm();
@@ -819,7 +832,7 @@ public partial class AfterDraw : IDisposable
                num10 = (float)((double)num8 - (double)num4);
 
                num22 = (double)num3;
-               num15 = (float)((float)(num22 - ((double)num12 * (double)num4 + (double)num10 * num22)) + ((double)x * (double)num12 + (double)y * (double)num10));
+               num15 = (float)((float)(-((double)num12 * (double)num4 + (double)num10 * num22)) + ((double)x * (double)num12 + (double)y * (double)num10));
                // Squared distance from the cursor to the infinite line through the segment, from
                // the line equation divided by the squared normal length.
                num18 = (float)((float)((double)num15 * (double)num15) / ((double)num12 * (double)num12 + (double)num10 * (double)num10));

@@ -1,0 +1,22 @@
+using System;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// The native module: frees the blocks that the program allocates with Marshal.AllocHGlobal, and
+/// holds the shader sources.
+/// </summary>
+public static unsafe partial class Module1 {
+    public static sbyte* aht;
+    public static sbyte* ahs;
+
+    /// <summary>
+    /// FreeHGlobal does nothing for a null block, as releaseCamera can pass one.
+    /// </summary>
+    public static void arn(void* block) {
+        Marshal.FreeHGlobal((IntPtr)block);
+    }
+
+    public static void delete(void* block, ulong size) {
+        Marshal.FreeHGlobal((IntPtr)block);
+    }
+}
