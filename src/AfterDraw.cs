@@ -63,6 +63,7 @@ public partial class AfterDraw : IDisposable
    private unsafe void releaseCamera()
    {
       Module1.delete(camInitial, 72UL);
+      camInitial = null;
       GC.KeepAlive(this);
    }
 
@@ -450,10 +451,10 @@ public partial class AfterDraw : IDisposable
       }
 
       // Undo left the index one below the shown snapshot, so step up to it first; the check below
-      // then moves to the next one.
+      // then moves to the next one. An undo that emptied the shape shows no snapshot, so it stays.
       if (undoLastOpUndo == true)
       {
-         if (undoIndex >= 0)
+         if (undoIndex >= 0 || digiPoints.Length > 0)
          {
             undoIndex++;
          }

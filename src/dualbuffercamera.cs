@@ -181,9 +181,9 @@ public partial class DualBufferCamera {
             double pitchDiff = DualBufferCamera.angleDiff(this.trj[fromIndex, 4], this.trj[toIndex, 4], 180.0);
             double headDiff = DualBufferCamera.angleDiff(this.trj[fromIndex, 5], this.trj[toIndex, 5], 90.0);
             double rollDiff = DualBufferCamera.angleDiff(this.trj[fromIndex, 6], this.trj[toIndex, 6], 180.0);
-            double dPitch = pitchDiff;
-            double dHead = headDiff;
-            double dRoll = rollDiff;
+            double dPitch = -pitchDiff;
+            double dHead = -headDiff;
+            double dRoll = -rollDiff;
             double poleDiff = this.trj[toIndex, 3] - this.trj[fromIndex, 3];
             // A zero-length segment would divide by zero. In that case the full difference is
             // applied unscaled. Example: segment 10 to 20, polePos 12.5 gives scale 0.25.
@@ -604,6 +604,8 @@ public partial class DualBufferCamera {
     }
     [return: MarshalAs(UnmanagedType.U1)]
 	public static bool operator ==(DualBufferCamera d1, DualBufferCamera d2) {
+		if ((object)d1 == null || (object)d2 == null)
+			return (object)d1 == (object)d2;
 		bool flag = true;
 		for (int index = 0; index < 3 && flag; ++index)
 			flag = d1.camPos[index] == d2.camPos[index] && d1.camX[index] == d2.camX[index] && d1.camY[index] == d2.camY[index] && d1.camZ[index] == d2.camZ[index];

@@ -193,6 +193,8 @@ unsafe public class TetraModel {
         if (this.color_data != null) { Module1.arn(this.color_data); }
         this.index_cnt = 0;
         this.tetra_cnt = 0;
+        this.point_cnt = 0;
+        this.vertex_cnt = 0;
         this.vertex_data = null;
         this.index_data = null;
         this.color_data = null;
