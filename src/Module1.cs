@@ -9,13 +9,13 @@ public static unsafe partial class Module1 {
     public static sbyte* aht;
     public static sbyte* ahs;
 
-    /// <summary>
-    /// FreeHGlobal does nothing for a null block, as releaseCamera can pass one.
-    /// </summary>
     public static void arn(void* block) {
         Marshal.FreeHGlobal((IntPtr)block);
     }
 
+    /// <summary>
+    /// FreeHGlobal does nothing for a null block, as releaseCamera can pass one.
+    /// </summary>
     public static void delete(void* block, ulong size) {
         Marshal.FreeHGlobal((IntPtr)block);
     }
