@@ -9,7 +9,7 @@ public static unsafe partial class Module1 {
     public static sbyte* aht;
     public static sbyte* ahs;
 
-    public static void arn(void* block) {
+    public static void deleteArray(void* block) {
         Marshal.FreeHGlobal((IntPtr)block);
     }
 

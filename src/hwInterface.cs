@@ -90,10 +90,10 @@ unsafe public partial class TexturedModel {
     /// pointers, and those are left dangling afterwards.
     /// </summary>
     public void deleteMaster() {
-        if (this.vertex_data != null) { Module1.arn(this.vertex_data); }
-        if (this.normal_data != null) { Module1.arn(this.normal_data); }
-        if (this.uv_data != null) { Module1.arn(this.uv_data); }
-        if (this.textureCompressed != null) { Module1.arn(this.textureCompressed); }
+        if (this.vertex_data != null) { Module1.deleteArray(this.vertex_data); }
+        if (this.normal_data != null) { Module1.deleteArray(this.normal_data); }
+        if (this.uv_data != null) { Module1.deleteArray(this.uv_data); }
+        if (this.textureCompressed != null) { Module1.deleteArray(this.textureCompressed); }
         this.vertex_cnt = 0;
         this.elementCount = 0;
         this.vertex_data = null;
@@ -188,9 +188,9 @@ unsafe public class TetraModel {
     /// through updateVertexSlave.
     /// </summary>
     public void deleteMaster() {
-        if (this.vertex_data != null) { Module1.arn(this.vertex_data); }
-        if (this.index_data != null) { Module1.arn(this.index_data); }
-        if (this.color_data != null) { Module1.arn(this.color_data); }
+        if (this.vertex_data != null) { Module1.deleteArray(this.vertex_data); }
+        if (this.index_data != null) { Module1.deleteArray(this.index_data); }
+        if (this.color_data != null) { Module1.deleteArray(this.color_data); }
         this.index_cnt = 0;
         this.tetra_cnt = 0;
         this.point_cnt = 0;

@@ -100,9 +100,9 @@ public unsafe class RenderingTests {
         storage.resetForCounting();
         Assert.True(storage.baseVertex == null && storage.baseOffset == null && storage.baseCnt == null && storage.baseColor == null);
         Assert.Equal(0, storage.cntVertex + storage.cntElem + storage.cntOffset);
-        Module1.arn(vertex);
-        Module1.arn(offset);
-        Module1.arn(count);
-        Module1.arn(color);
+        Module1.deleteArray(vertex);
+        Module1.deleteArray(offset);
+        Module1.deleteArray(count);
+        Module1.deleteArray(color);
     }
 }

@@ -16,7 +16,7 @@ namespace Gui {
             System.ComponentModel.IContainer container;
             depthBuf = this.spareDepthBuf;
             if (depthBuf != null) {
-                Module1.arn((void*)depthBuf);
+                Module1.deleteArray((void*)depthBuf);
             }
 
             container = this.components;
