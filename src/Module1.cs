@@ -3,11 +3,11 @@ using System.Runtime.InteropServices;
 
 /// <summary>
 /// The native module: frees the blocks that the program allocates with Marshal.AllocHGlobal, and
-/// holds the shader sources.
+/// holds the textured models' shader sources.
 /// </summary>
 public static unsafe partial class Module1 {
-    public static sbyte* aht;
-    public static sbyte* ahs;
+    public static sbyte* texturedVertexShaderSrc;
+    public static sbyte* texturedFragmentShaderSrc;
 
     public static void deleteArray(void* block) {
         Marshal.FreeHGlobal((IntPtr)block);

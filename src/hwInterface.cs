@@ -128,8 +128,8 @@ unsafe public class TexturedModelArray : ModelArray {
 
     public override unsafe void init(bool initAsMaster) {
         base.init(initAsMaster);
-        this.vertexShaderSrc = Module1.aht;
-        this.fragmentShaderSrc = Module1.ahs;
+        this.vertexShaderSrc = Module1.texturedVertexShaderSrc;
+        this.fragmentShaderSrc = Module1.texturedFragmentShaderSrc;
         this.models = new TexturedModel[0];
         if (this.isMaster) { TexturedModelArray.master = this; }
     }
