@@ -135,7 +135,7 @@ public partial class AfterDraw : IDisposable
    public bool undoLastOpRedo;
    public bool undoLastOpStore;
 
-   public unsafe glm.detail.ae* camInitial;
+   public unsafe glm.detail.tmat3x3* camInitial;
    public Point3Dm s1;
    public Point3Dm s2;
 

@@ -59,7 +59,7 @@ public struct Point3Dd
 /// </summary>
 public struct ProjectionImageData
 {
-   public glm.detail.ae camRotation;
+   public glm.detail.tmat3x3 camRotation;
 }
 
 public partial class AfterDraw

@@ -9,7 +9,7 @@ namespace glm.detail {
     /// <summary>
     /// The native 3x3 double matrix, 72 bytes, its values stored column by column.
     /// </summary>
-    public unsafe struct ae {
+    public unsafe struct tmat3x3 {
         public fixed double value[9];
     }
 }
@@ -18,7 +18,7 @@ public static class Glm2Managed {
     /// <summary>
     /// Writes the row-major managed rotation into the column-major glm matrix.
     /// </summary>
-    public static unsafe void getRotMatrix(glm.detail.ae* mat, double[] rotation) {
+    public static unsafe void getRotMatrix(glm.detail.tmat3x3* mat, double[] rotation) {
         for (int row = 0; row < 3; row++)
             for (int col = 0; col < 3; col++)
                 mat->value[col * 3 + row] = rotation[row * 3 + col];

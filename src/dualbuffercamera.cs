@@ -453,7 +453,7 @@ public partial class DualBufferCamera {
         }
         while (i < 9);
     }
-    public static unsafe void createRotMatrix(glm.detail.ae* mat, double dx, double dy, double dz) {
+    public static unsafe void createRotMatrix(glm.detail.tmat3x3* mat, double dx, double dy, double dz) {
         double[] rotation = new double[9];
         DualBufferCamera.createRotMatrix(rotation, dx, dy, dz);
         Glm2Managed.getRotMatrix(mat, rotation);

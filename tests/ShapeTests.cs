@@ -36,7 +36,7 @@ public unsafe class ShapeTests {
         Assert.True(copy.isPlanarType());
         Assert.NotSame(donut.digiPoints[0], copy.digiPoints[0]);
         Assert.Equal(new[] { 1.0, 2, 3, 4 }, new[] { copy.digiPoints[0].x, copy.digiPoints[0].y, copy.digiPoints[0].z, copy.digiPoints[0].reference });
-        copy.camInitial = (glm.detail.ae*)System.Runtime.InteropServices.Marshal.AllocHGlobal(72);
+        copy.camInitial = (glm.detail.tmat3x3*)System.Runtime.InteropServices.Marshal.AllocHGlobal(72);
         copy.Dispose();
         Assert.True(copy.camInitial == null);
         copy.Dispose();
