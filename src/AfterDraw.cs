@@ -710,9 +710,9 @@ public partial class AfterDraw : IDisposable
    public bool checkCursorOnListProjection(int x, int y)
    {
 
-      float num;
+      float score;
 
-      float num8 = 1000000000.0f;
+      float bestScore = 1000000000.0f;
 
       cursorPointIndex = 0;
       cursorPointScore = 1000000000.0f;
@@ -721,11 +721,11 @@ public partial class AfterDraw : IDisposable
 
       isCursorOnList = false;
 
-      int num2 = 0;
+      int i = 0;
       Point3Dm[] localDigiPoints = digiPoints;
-      int num3 = localDigiPoints.Length;
+      int pointCount = localDigiPoints.Length;
 
-      if (0 < num3)
+      if (0 < pointCount)
       {
          bool isDrag = isDragging;
 
@@ -733,31 +733,31 @@ public partial class AfterDraw : IDisposable
          {
             // The point being dragged follows the cursor, so it is skipped, otherwise it would
             // always be the nearest point.
-            if (!isDrag || (num2 != draggedPointIndex))
+            if (!isDrag || (i != draggedPointIndex))
             {
-               Point3Dm point3Dm = localDigiPoints[num2];
-               float num4 = (float)((float)point3Dm.xl - (float)x);
-               float num5 = (float)((float)point3Dm.ylr - (float)y);
+               Point3Dm point = localDigiPoints[i];
+               float dx = (float)point.xl - (float)x;
+               float dy = (float)point.ylr - (float)y;
 
                // The score is the squared pixel distance; it is never square-rooted, so compare it
                // only with other squared scores.
-               num = (float)(((double)num4) * ((double)num4) + ((double)num5) * ((double)num5));
-               if (num < num8)
+               score = (float)(((double)dx) * ((double)dx) + ((double)dy) * ((double)dy));
+               if (score < bestScore)
                {
-                  num8 = num;
-                  cursorPointIndex = num2;
+                  bestScore = score;
+                  cursorPointIndex = i;
                }
             }
 
             // thinnerConstant is the step between tested points; it must be at least 1 or the loop
             // never ends.
-            num2 += thinnerConstant;
+            i += thinnerConstant;
          }
-         while (num2 < num3);
+         while (i < pointCount);
       }
 
 
-      cursorPointScore = num8;
+      cursorPointScore = bestScore;
       isCursorOnList = false;
       return true;
    }
@@ -765,148 +765,145 @@ public partial class AfterDraw : IDisposable
    [return: MarshalAs(UnmanagedType.U1)]
    public bool checkCursorOnListLineProjection(int x, int y)
    {
-      int num2, cursorPointIndex_temp, lineStartIndex_temp;
-      float num3, num4;
-      int num5;
-      bool checkOK;
-      float num6, num7, num8, num9, num10, num11, dotProd, invLength;
-      float num1 = 1000000000f;
-      float num12, num13, num14, num15, num16;
-      float num17 = 1000000000f;
-      float num18, num19, num20, num21;
-      float num23;
-      double num22;
-      double num24;
-      Point3Dm pt1, pt2, pt3;
+      int i, cursorPointIndex_temp, lineStartIndex_temp;
+      float x1, y1, x2, y2;
+      int pointCount;
+      bool footOutside;
+      float normalX, normalY, dirX, dirY, invLengthSquared, projXX, projXY, projYY;
+      float bestPointScore = 1000000000f;
+      float pointDx, pointDy, pointScore, lineValue, lineDistance;
+      float bestLineScore = 1000000000f;
+      float cursorDx, cursorDy, footX, footY;
+      double dy, scaledDirX;
+      Point3Dm firstPoint, point, nextPoint;
 
 
       cursorPointIndex_temp = 0;
       lineStartIndex_temp = 0;
       Point3Dm[] localDigiPoints = digiPoints;
-      num5 = localDigiPoints.Length;
+      pointCount = localDigiPoints.Length;
       cursorPointIndex = 0;
       cursorPointScore = 1000000000f;
       lineStartIndex = 0;
       lineScore = 1000000000f;
       isCursorOnList = false;
 
-      if (num5 < 1)
+      if (pointCount < 1)
       {
          return false;
       }
 
-      num2 = 0;
-      if (0 < num5)
+      i = 0;
+      if (0 < pointCount)
       {
          bool isDrag = isDragging;
 
          do
          { 
 
-            if (!isDrag || (num2 != draggedPointIndex))
+            if (!isDrag || (i != draggedPointIndex))
             {
-               pt2 = localDigiPoints[num2];
+               point = localDigiPoints[i];
           
-               num4 = pt2.xl;
-               num3 = pt2.ylr;
+               x1 = point.xl;
+               y1 = point.ylr;
 
                // The last point pairs with the first so the closing segment of a closed outline is
                // tested too.
-               if (num2 == (num5 - 1))
+               if (i == (pointCount - 1))
                {
-                  pt1 = localDigiPoints[0];    
+                  firstPoint = localDigiPoints[0];    
                   
-                  num8 = pt1.xl;
-                  num7 = pt1.ylr;
+                  x2 = firstPoint.xl;
+                  y2 = firstPoint.ylr;
                }
                else
                {
-                  pt3 = localDigiPoints[num2 + 1];
+                  nextPoint = localDigiPoints[i + 1];
 
-                  num8 = pt3.xl;
-                  num7 = pt3.ylr;
+                  x2 = nextPoint.xl;
+                  y2 = nextPoint.ylr;
                }
 
-               num24 = (double)num7 - (double)num3;
-               num12 = (float)(-num24);
+               dy = (double)y2 - (double)y1;
+               normalX = (float)(-dy);
 
-               num10 = (float)((double)num8 - (double)num4);
+               normalY = (float)((double)x2 - (double)x1);
 
-               num22 = (double)num3;
-               num15 = (float)((float)(-((double)num12 * (double)num4 + (double)num10 * num22)) + ((double)x * (double)num12 + (double)y * (double)num10));
+               lineValue = (float)((float)(-((double)normalX * (double)x1 + (double)normalY * (double)y1)) + ((double)x * (double)normalX + (double)y * (double)normalY));
                // Squared distance from the cursor to the infinite line through the segment, from
                // the line equation divided by the squared normal length.
-               num18 = (float)((float)((double)num15 * (double)num15) / ((double)num12 * (double)num12 + (double)num10 * (double)num10));
+               lineDistance = (float)((float)((double)lineValue * (double)lineValue) / ((double)normalX * (double)normalX + (double)normalY * (double)normalY));
 
-               num19 = (float)((double)num4 - (double)x);
-               num16 = (float)((double)num3 - (double)y);
-               num14 = (float)((double)num19 * (double)num19 + (double)num16 * (double)num16);
-               if ((double) num14 < (double) num1)
+               pointDx = (float)((double)x1 - (double)x);
+               pointDy = (float)((double)y1 - (double)y);
+               pointScore = (float)((double)pointDx * (double)pointDx + (double)pointDy * (double)pointDy);
+               if (pointScore < bestPointScore)
                {
-                  num1 = num14;
-                  cursorPointIndex_temp = num2;
+                  bestPointScore = pointScore;
+                  cursorPointIndex_temp = i;
                }
 
                // An open shape has no segment from its last point back to the first.
-               if (isClosed || (num2 != (num5 - 1)))
+               if (isClosed || (i != (pointCount - 1)))
                {
-                  num9 = num10;
-                  num13 = (float) num24;
+                  dirX = normalY;
+                  dirY = (float) dy;
                   // Project the cursor onto the segment; the result is the foot of the
                   // perpendicular.
-                  invLength = (float)(1.0 / ((double)num9 * (double)num9 + (double)num13 * (double)num13));
-                  num24 = (double)invLength * (double)num9;
-                  num23 = (float)((double)num9 * num24);
-                  num11 = (float)((double)num13 * num24);
-                  dotProd = (float)((double)invLength * (double)num13 * (double)num13);
-                  num6 = (float)((double)x - (double)num4);
-                  num20 = (float)((double)y - (double)num3);
-                  num21 = (float)((double)num11 * (double)num20 + (double)num23 * (double)num6 + num4);
-                  num15 = (float)((double)dotProd * (double)num20 + (double)num11 * (double)num6 + num3);
+                  invLengthSquared = (float)(1.0 / ((double)dirX * (double)dirX + (double)dirY * (double)dirY));
+                  scaledDirX = (double)invLengthSquared * (double)dirX;
+                  projXX = (float)((double)dirX * scaledDirX);
+                  projXY = (float)((double)dirY * scaledDirX);
+                  projYY = (float)((double)invLengthSquared * (double)dirY * (double)dirY);
+                  cursorDx = (float)((double)x - (double)x1);
+                  cursorDy = (float)((double)y - (double)y1);
+                  footX = (float)((double)projXY * (double)cursorDy + (double)projXX * (double)cursorDx + x1);
+                  footY = (float)((double)projYY * (double)cursorDy + (double)projXY * (double)cursorDx + y1);
 
-                  checkOK = false;
+                  footOutside = false;
                   // If the foot lies beyond both ends in x or y it is outside the segment, so that
                   // segment is not scored.
-                  if (num21 < num4 && num21 < num8)
+                  if (footX < x1 && footX < x2)
                   {
-                     checkOK = true;
+                     footOutside = true;
                   }
 
-                  if (num21 > num4 && num21 > num8)
+                  if (footX > x1 && footX > x2)
                   {
-                     checkOK = true;
+                     footOutside = true;
                   }
                
-                  if (num15 < num3 && num15 < num7)
+                  if (footY < y1 && footY < y2)
                   {
-                     checkOK = true;
+                     footOutside = true;
                   }
 
-                  if (num15 > num3 && num15 > num7)
+                  if (footY > y1 && footY > y2)
                   {
-                     checkOK = true;
+                     footOutside = true;
                   }
 
-                  if (!checkOK)
+                  if (!footOutside)
                   {
-                     if ((double)num18 < (double)num17)
+                     if (lineDistance < bestLineScore)
                      {
-                        num17 = num18;
-                        lineStartIndex_temp = num2;
+                        bestLineScore = lineDistance;
+                        lineStartIndex_temp = i;
                      }
                   }
                }
             }
 
-            num2 += thinnerConstant;
+            i += thinnerConstant;
          }
-         while (num2 < num5);
+         while (i < pointCount);
       }
 
       cursorPointIndex = cursorPointIndex_temp;
-      cursorPointScore = num1;
+      cursorPointScore = bestPointScore;
       lineStartIndex = lineStartIndex_temp;
-      lineScore = num17;
+      lineScore = bestLineScore;
       isCursorOnList = false;
 
       return true;
