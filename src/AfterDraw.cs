@@ -557,39 +557,36 @@ public partial class AfterDraw : IDisposable
    [return: MarshalAs(UnmanagedType.U1)]
    public unsafe bool getCurrentRefIndex(int* refIndex_out)
    {
-      int num;
+      int refIndex;
 
       Point3Dm[] localDigiPoints = digiPoints;
 
-      num = localDigiPoints.Length;
-      if (num != 0)
+      if (localDigiPoints.Length != 0)
       {
-         int num2 = num - 1;
-
-         Point3Dm point3Dm = localDigiPoints[num2];
+         Point3Dm lastPoint = localDigiPoints[localDigiPoints.Length - 1];
 
          // For XL or XR points the same reference index is reused; for any other point type the
          // next reference point is used.
-         num = point3Dm.reference;
-         switch (point3Dm.pointType)
+         refIndex = lastPoint.reference;
+         switch (lastPoint.pointType)
          {
             case LinearOffsetPointType.XL_TYPE:
             case LinearOffsetPointType.XR_TYPE:
                break;
             default:
-               num++;
+               refIndex++;
                break;
          }
 
 
          // Fail when the next reference index would run past the reference shape's points, leaving
          // the output unchanged.
-         if (num >= refElement.digiPoints.Length)
+         if (refIndex >= refElement.digiPoints.Length)
          {
             return false;
          }
 
-         *refIndex_out = num;
+         *refIndex_out = refIndex;
       }
       else
       {
@@ -611,24 +608,22 @@ public partial class AfterDraw : IDisposable
 
       Point3Dm[] localDigiPoints = digiPoints;
 
-      int num = localDigiPoints.Length;
+      int pointCount = localDigiPoints.Length;
 
-      Point3Dm tempStorage = localDigiPoints[num - 1];
+      Point3Dm tempStorage = localDigiPoints[pointCount - 1];
 
-      int num2 = num - 2;
+      int i = pointCount - 2;
 
       // Move from the end backwards so no point is overwritten before it is copied.
-      if (num2 >= index)
+      if (i >= index)
       {
          do
          {
-            Point3Dm[] digiPoints = this.digiPoints;
+            digiPoints[i + 1] = digiPoints[i];
 
-            digiPoints[num2 + 1] = digiPoints[num2];
-
-            num2--;
+            i--;
          }
-         while (num2 >= index);
+         while (i >= index);
 
       }
 
@@ -918,24 +913,19 @@ public partial class AfterDraw : IDisposable
 
    public void startDrag()
    {
-      int cpsi = cursorPointIndex;
-      var all = digiPoints;
-
-      if (cpsi < all.Length)
+      if (cursorPointIndex < digiPoints.Length)
       {
          isDragging = true;
-         draggedPointIndex = cpsi;
+         draggedPointIndex = cursorPointIndex;
       }
    }
 
 
    public unsafe void drag(Point3Dd* point)
    {
-      var all = digiPoints;
-      var didx = draggedPointIndex;
-      if (didx < all.Length)
+      if (draggedPointIndex < digiPoints.Length)
       {
-         all[didx].setPoint3Dd(point);
+         digiPoints[draggedPointIndex].setPoint3Dd(point);
       }
 
       GC.KeepAlive(this);
@@ -949,15 +939,12 @@ public partial class AfterDraw : IDisposable
 
    public void removePoint()
    {
-      int cpsi = cursorPointIndex;
+      int i = cursorPointIndex;
       // Shift every point after the cursor point one place left, then drop the last slot.
-      while (cpsi < digiPoints.Length - 1)
+      while (i < digiPoints.Length - 1)
       {
-         Point3Dm[] digiPoints = this.digiPoints;
-
-         int num = cpsi + 1;
-         digiPoints[cpsi] = digiPoints[num];
-         cpsi = num;
+         digiPoints[i] = digiPoints[i + 1];
+         i++;
       }
 
       Array.Resize(ref digiPoints, digiPoints.Length - 1);
