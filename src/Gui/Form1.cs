@@ -10,28 +10,20 @@ namespace Gui {
 		/// </summary>
 		private void ReleaseNativeResources() {
 			closeSpaceMouse();
-            Point3Dd* delta;
-            SnapMouse* snapPoint;
-            float* depthBuf;
-            System.ComponentModel.IContainer container;
-            depthBuf = this.spareDepthBuf;
-            if (depthBuf != null) {
-                Module1.deleteArray((void*)depthBuf);
+            if (this.spareDepthBuf != null) {
+                Module1.deleteArray(this.spareDepthBuf);
             }
 
-            container = this.components;
-            if (container != null) {
-                container.Dispose();
+            if (this.components != null) {
+                this.components.Dispose();
             }
 
-            delta = this.camDelta12;
-            if (delta != null) {
-                Module1.delete((void*)delta, 24UL);
+            if (this.camDelta12 != null) {
+                Module1.delete(this.camDelta12, 24UL);
             }
 
-            snapPoint = this.comparisonPoint;
-            if (snapPoint != null) {
-                Module1.delete((void*)snapPoint, 408UL);
+            if (this.comparisonPoint != null) {
+                Module1.delete(this.comparisonPoint, 408UL);
             }
 
             // Keeps this form reachable until the native frees above finish.
