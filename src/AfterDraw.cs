@@ -1221,33 +1221,33 @@ public partial class AfterDraw : IDisposable
 
    public static unsafe AfterDraw[] removeShapesWithPoint(AfterDraw[] src, Point3Dd* point)
    {
-      int num, num2;
+      int i, keptCount;
       AfterDraw[] array;
 
-      int num5 = src.Length;
+      int srcLength = src.Length;
 
       // Filters size the result for the worst case and trim it after; order is kept and an empty
       // input returns an empty array.
-      array = new AfterDraw[num5];
+      array = new AfterDraw[srcLength];
 
-      num2 = 0;
-      num = 0;
-      if (0 < num5)
+      keptCount = 0;
+      i = 0;
+      if (0 < srcLength)
       {
          do
          {
-            if (!src[num].hasPoint(point))
+            if (!src[i].hasPoint(point))
             {
-               array[num2] = src[num];
-               num2++;
+               array[keptCount] = src[i];
+               keptCount++;
             }
-            num++;
+            i++;
          }
-         while (num < src.Length);
+         while (i < src.Length);
       }
 
 
-      Array.Resize(ref array, num2);
+      Array.Resize(ref array, keptCount);
       return array;
    }
 
@@ -1255,60 +1255,60 @@ public partial class AfterDraw : IDisposable
 
    public static unsafe AfterDraw[] removeShapesNotWithPoint(AfterDraw[] src, Point3Dd* point)
    {
-      int num, num2;
+      int i, keptCount;
       AfterDraw[] array;
 
-      int num5 = src.Length;
+      int srcLength = src.Length;
 
-      array = new AfterDraw[num5];
+      array = new AfterDraw[srcLength];
 
-      num2 = 0;
-      num = 0;
-      if (0 < num5)
+      keptCount = 0;
+      i = 0;
+      if (0 < srcLength)
       {
          do
          {
-            if (src[num].hasPoint(point))
+            if (src[i].hasPoint(point))
             {
-               array[num2] = src[num];
-               num2++;
+               array[keptCount] = src[i];
+               keptCount++;
             }
-            ++num;
+            ++i;
          }
-         while (num < src.Length);
+         while (i < src.Length);
       }
 
-      Array.Resize(ref array, num2);
+      Array.Resize(ref array, keptCount);
       return array;
    }
 
    public static AfterDraw[] removeShapesOutsideShape(AfterDraw[] src, AfterDraw boundingShape)
    {
-      int num, num2;
+      int i, keptCount;
       AfterDraw[] array;
 
-      int num5 = src.Length;
+      int srcLength = src.Length;
 
-      array = new AfterDraw[num5];
+      array = new AfterDraw[srcLength];
 
-      num2 = 0;
-      num = 0;
-      if (0 < num5)
+      keptCount = 0;
+      i = 0;
+      if (0 < srcLength)
       {
          do
          {
-            if (src[num].isInsideBoundingBox(boundingShape))
+            if (src[i].isInsideBoundingBox(boundingShape))
             {
-               array[num2] = src[num];
-               num2++;
+               array[keptCount] = src[i];
+               keptCount++;
             }
-            ++num;
+            ++i;
          }
-         while (num < src.Length);
+         while (i < src.Length);
       }
 
 
-      Array.Resize(ref array, num2);
+      Array.Resize(ref array, keptCount);
       return array;
    }
 
