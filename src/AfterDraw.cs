@@ -477,10 +477,9 @@ public partial class AfterDraw : IDisposable
       // and index 2 of 3 returns false.
       if ((nLengthUndoPoints != 0) && ((undoIndex + 1) <= (nLengthUndoPoints - 1)))
       {
-         int num = undoIndex + 1;
-         undoIndex=num;
+         undoIndex++;
 
-         Point3Dm[] tmp = localUndoPoints[num];
+         Point3Dm[] tmp = localUndoPoints[undoIndex];
          if (tmp == null)
          {
             return false;
@@ -545,10 +544,10 @@ public partial class AfterDraw : IDisposable
    {
       var localDigiPoints = digiPoints;
 
-      int num = localDigiPoints.Length;
-      if (num != 0)
+      int pointCount = localDigiPoints.Length;
+      if (pointCount != 0)
       {
-         return localDigiPoints[num - 1].pointType;
+         return localDigiPoints[pointCount - 1].pointType;
       }
 
       return LinearOffsetPointType.LINEAR_TYPE;
