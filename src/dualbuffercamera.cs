@@ -525,7 +525,7 @@ public partial class DualBufferCamera {
     public static void vecNormalize(double[] vec) {
         double length = DualBufferCamera.vecLength(vec);
         if (length == 0.0) {
-            vec[0] = Math.Sqrt(1.0);
+            vec[0] = 1.0;
         } else {
             vec[0] = vec[0] / length;
             vec[1] = vec[1] / length;
@@ -594,8 +594,7 @@ public partial class DualBufferCamera {
         return diff;
     }
     public static double angleSum(double a1_deg, double a2_deg, double limit_deg) {
-        // a1 - -a2 is just a1 + a2, wrapped like angleDiff.
-        double sum = a1_deg - -a2_deg;
+        double sum = a1_deg + a2_deg;
         if (sum > limit_deg)
             sum = -(limit_deg * 2.0 - sum);
         else if (sum < -limit_deg)
